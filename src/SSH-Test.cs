@@ -506,10 +506,10 @@ namespace SSH_Test
 
                 lastResult = "";
 
-                // The timestamp depends on the current culture. "12/29/2021 2:30:32 PM" becomes
-                // "12/29/2021_23032_PM", which gives a file name like
-                // "sw1_12/29/2021_23032_PM.txt".
-                String timetag = DateTime.Now.ToString().Replace(":", ""); //12/29/2021 2:30:32 PM
+                // The timestamp depends on the current culture; ':', '/' and '-' are dropped so the
+                // name holds no folder. "12/29/2021 2:30:32 PM" becomes "12292021_23032_PM", which
+                // gives a file name like "sw1_12292021_23032_PM.txt".
+                String timetag = DateTime.Now.ToString().Replace(":", "").Replace("/", ""); //12/29/2021 2:30:32 PM
                 timetag = timetag.Replace(" ", "_");
                 String outputfile = String.Format("{0}_{1}.txt", device, timetag.Replace("-", ""));
 
@@ -631,7 +631,7 @@ namespace SSH_Test
                 lastResult = stream.Expect(new Regex(device_type));
                 Console.WriteLine("From fSSH_Catalyst {0}: {1}", device, lastResult);
 
-                String timetag = DateTime.Now.ToString().Replace(":", ""); //12/29/2021 2:30:32 PM
+                String timetag = DateTime.Now.ToString().Replace(":", "").Replace("/", ""); //12/29/2021 2:30:32 PM
                 timetag = timetag.Replace(" ", "_");
                 String outputfile = String.Format("{0}_{1}.txt", device, timetag.Replace("-", ""));
 
