@@ -145,6 +145,11 @@ namespace SSH_Test
 
         private void bRunAll_Click(object sender, EventArgs e)
         {
+            // Every task runs as its own Run button (column 5) runs it.
+            for (int i = 0; i < Tasks.Count; i++)
+            {
+                dataGridViewTask_CellContentClick(sender, new DataGridViewCellEventArgs(5, i));
+            }
         }
 
 
