@@ -198,6 +198,7 @@ namespace SSH_Test.Tests
                 Assert.Equal("127.0.0.1", loaded.conInfo.sIDracIP);
                 var grid = (DataGridView)typeof(TastList).GetField("dataGridViewTask", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(loaded);
                 Assert.Equal("rac", grid[2, 1].Value);
+                Assert.Equal(2, grid[0, 1].Value); Assert.Equal("2", grid[0, 1].FormattedValue);
                 Assert.Equal("iDRAC info", grid[7, 1].Value);
             }
         }
