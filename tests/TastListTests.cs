@@ -20,13 +20,14 @@ namespace SSH_Test.Tests
         readonly StringWriter output = new StringWriter();
         readonly TextWriter console = Console.Out;
         readonly TastList form;
+        readonly string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
 
         public TastListTests()
         {
             Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
             Environment.SetEnvironmentVariable("PATH", Stubs + Path.PathSeparator + path);
             form = new TastList();
-            Environment.CurrentDirectory = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            Environment.CurrentDirectory = Directory.CreateDirectory(folder).FullName;
             Console.SetOut(TextWriter.Synchronized(output));
         }
 
@@ -35,6 +36,8 @@ namespace SSH_Test.Tests
             Console.SetOut(console);
             Environment.SetEnvironmentVariable("PATH", path);
             form.Dispose();
+            Environment.CurrentDirectory = Stubs;
+            Directory.Delete(folder, true);
         }
 
         static string FindStubs()
@@ -213,34 +216,34 @@ namespace SSH_Test.Tests
             Assert.Throws<SerializationException>(() => Call("buttonLoad_Click", EventArgs.Empty));
         }
 
-        [Fact]
-        public void RunSshLogsInInsideTheShellAndCopiesToTftp()
+        // Runs one switch task and returns the console output and the file name of its tftp command.
+        string RunSwitch(string user, string profile, string runner, out string file)
         {
             form.conInfo.sTftpIP = "127.0.0.1";
-            AddTask("sw1", "switch", "Switch backup");
+            AddTask("sw1", user, profile);
             Click(5, 0);
             string log = WaitFor("Disconnected");
 
+            Assert.Contains(user + ": \"show version\" done, 2 words", log);
+            file = Regex.Match(log, "From " + runner + @" sw1: copy running-config tftp://127\.0\.0\.1/(\S+)").Groups[1].Value;
+            Assert.Matches(@"^sw1_[^/]+\.txt$", file);
+            return log;
+        }
+
+        [Fact]
+        public void RunSshLogsInInsideTheShellAndCopiesToTftp()
+        {
+            string log = RunSwitch("switch", "Switch backup", "fSSH", out string file);
             Assert.Contains("From fSSH sw1: User Name:", log);
             Assert.Contains("switch#", log);
-            Assert.Contains("switch: \"show version\" done, 2 words", log);
-            string file = Regex.Match(log, @"From fSSH sw1: copy running-config tftp://127\.0\.0\.1/(\S+)").Groups[1].Value;
-            Assert.Matches(@"^sw1_[^/]+\.txt$", file);
             Assert.Contains("Transfer of running-config to 127.0.0.1:" + file + " completed.", log);
         }
 
         [Fact]
         public void RunSshCatalystTakesThePromptAndAnswersTheCopyQuestions()
         {
-            form.conInfo.sTftpIP = "127.0.0.1";
-            AddTask("sw2", "catalyst", "Catalyst backup");
-            Click(5, 0);
-            string log = WaitFor("Disconnected");
-
-            Assert.Contains("From fSSH_Catalyst sw2: catalyst#", log);
-            Assert.Contains("catalyst: \"show version\" done, 2 words", log);
-            string file = Regex.Match(log, @"From fSSH_Catalyst sw2: copy running-config tftp://127\.0\.0\.1/(\S+)").Groups[1].Value;
-            Assert.Matches(@"^sw2_[^/]+\.txt$", file);
+            string log = RunSwitch("catalyst", "Catalyst backup", "fSSH_Catalyst", out string file);
+            Assert.Contains("From fSSH_Catalyst sw1: catalyst#", log);
             Assert.Contains("Destination filename [" + file + "]?", log);
             Assert.Contains("running-config copied to tftp://127.0.0.1/" + file, log);
         }
