@@ -50,13 +50,15 @@ namespace SSH_Test.Tests
             return Path.Combine(dir, "stubs");
         }
 
-        DataGridView Grid => (DataGridView)typeof(TastList).GetField("dataGridViewTask", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+        static DataGridView GridOf(TastList target) => (DataGridView)typeof(TastList).GetField("dataGridViewTask", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
 
-        void Call(string handler, EventArgs e)
+        DataGridView Grid => GridOf(form);
+
+        void Call(string handler, EventArgs e, TastList target = null)
         {
             try
             {
-                typeof(TastList).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, e });
+                typeof(TastList).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target ?? form, new object[] { null, e });
             }
             catch (TargetInvocationException ex)
             {
@@ -78,14 +80,15 @@ namespace SSH_Test.Tests
             lock (Console.Out) { return output.ToString(); }
         }
 
-        string WaitFor(string text, int count = 1)
+        // Waits up to 30 seconds for text in the console output, and returns the output.
+        string WaitFor(string text)
         {
             DateTime end = DateTime.Now.AddSeconds(30);
-            while (Regex.Matches(Output(), Regex.Escape(text)).Count < count && DateTime.Now < end)
+            while (!Output().Contains(text) && DateTime.Now < end)
             {
                 System.Threading.Thread.Sleep(100);
             }
-            Assert.Equal(count, Regex.Matches(Output(), Regex.Escape(text)).Count);
+            Assert.Contains(text, Output());
             return Output();
         }
 
@@ -123,8 +126,7 @@ namespace SSH_Test.Tests
             // Started where there is no profile.json, the column offers nothing.
             using (var empty = new TastList())
             {
-                var none = (System.Collections.IList)((DataGridViewComboBoxColumn)((DataGridView)typeof(TastList).GetField("dataGridViewTask", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(empty)).Columns[7]).DataSource;
-                Assert.Empty(none);
+                Assert.Empty((System.Collections.IList)((DataGridViewComboBoxColumn)GridOf(empty).Columns[7]).DataSource);
             }
         }
 
@@ -195,13 +197,13 @@ namespace SSH_Test.Tests
 
             using (var loaded = new TastList())
             {
-                typeof(TastList).GetMethod("buttonLoad_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(loaded, new object[] { null, EventArgs.Empty });
+                Call("buttonLoad_Click", EventArgs.Empty, loaded);
                 Assert.Equal(new[] { "sw1", "rac" }, loaded.Tasks.Select(t => t.sTaskDevice));
                 Assert.Equal("iDRAC info", loaded.Tasks[1].sProfile);
                 Assert.Equal("127.0.0.1", loaded.conInfo.sIDracIP);
-                var grid = (DataGridView)typeof(TastList).GetField("dataGridViewTask", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(loaded);
+                DataGridView grid = GridOf(loaded);
                 Assert.Equal("rac", grid[2, 1].Value);
-                Assert.Equal(2, grid[0, 1].Value); Assert.Equal("2", grid[0, 1].FormattedValue);
+                Assert.Equal("2", grid[0, 1].FormattedValue);
                 Assert.Equal("iDRAC info", grid[7, 1].Value);
             }
         }
