@@ -620,20 +620,20 @@ namespace SSH_Test
                 String AllResult = "";
                 String device_type = "";
 
-                // The first text up to '#' is kept as the prompt signature, and later commands
-                // wait for it.
+                // The last line of the first text up to '#' is kept as the prompt signature, so a
+                // login banner before it is left out, and later commands wait for it.
                 lastResult = stream.Expect(new Regex(@"#"));
                 Console.WriteLine("From fSSH_Catalyst {0}: {1}", device, lastResult);
 
-                device_type = lastResult;
+                device_type = lastResult.Substring(lastResult.LastIndexOf('\n') + 1);
 
                 stream.WriteLine("");
 
                 stream.Flush();
 
-                // The captured prompt is used as a regular expression, so characters such as '.'
-                // or '(' in it act as regex syntax.
-                lastResult = stream.Expect(new Regex(device_type));
+                // The captured prompt is matched as plain text, so characters such as '.' or '('
+                // in it do not act as regex syntax.
+                lastResult = stream.Expect(new Regex(Regex.Escape(device_type)));
                 Console.WriteLine("From fSSH_Catalyst {0}: {1}", device, lastResult);
 
                 String timetag = DateTime.Now.ToString().Replace(":", "").Replace("/", ""); //12/29/2021 2:30:32 PM

@@ -245,7 +245,7 @@ namespace SSH_Test.Tests
         public void RunSshCatalystTakesThePromptAndAnswersTheCopyQuestions()
         {
             string log = RunSwitch("catalyst", "Catalyst backup", "fSSH_Catalyst", out string file);
-            Assert.Contains("From fSSH_Catalyst sw1: catalyst#", log);
+            Assert.Matches(@"From fSSH_Catalyst sw1: Stand-in switch catalyst\. Authorized access only\.\s+catalyst#", log);
             Assert.Contains("Destination filename [" + file + "]?", log);
             Assert.Contains("running-config copied to tftp://127.0.0.1/" + file, log);
         }
