@@ -483,108 +483,117 @@ namespace SSH_Test
 
             string[] cmds = hI.Commands;
 
-            var client = new SshClient(hI.host, hI.username, hI.password);
-
-            Console.WriteLine("From fSSH {0}: Establishing a connection", device);
-            client.Connect();
-            Console.WriteLine(client.ConnectionInfo.ServerVersion);
-            if (client.IsConnected)
+            try
             {
-                // The terminal is 80x24 characters with a 1024-byte buffer. Expect reads from this
-                // stream until its pattern matches.
-                ShellStream stream = client.CreateShellStream("xterm", 80, 24, 800, 600, 1024);
-
-                string lastResult = "";
-                String AllResult = "";
-
-                // These devices ask for credentials again inside the shell after SSH
-                // authentication. The order is a user name prompt, then a password prompt, then
-                // the '#' prompt.
-                lastResult = stream.Expect(new Regex(@"Name:|name:"));
-                Console.WriteLine("From fSSH {0}: {1}", device, lastResult);
-                stream.WriteLine(username);
-                lastResult = stream.Expect(new Regex(@"word:"));
-                Console.WriteLine("From fSSH {0}: {1}", device, lastResult);
-                stream.WriteLine(password);
-                lastResult = stream.Expect(new Regex(@"#"));
-                Console.WriteLine("From fSSH {0}: {1}", device, lastResult);
-
-                lastResult = "";
-
-                // The timestamp depends on the current culture; ':', '/' and '-' are dropped so the
-                // name holds no folder. "12/29/2021 2:30:32 PM" becomes "12292021_23032_PM", which
-                // gives a file name like "sw1_12292021_23032_PM.txt".
-                String timetag = DateTime.Now.ToString().Replace(":", "").Replace("/", ""); //12/29/2021 2:30:32 PM
-                timetag = timetag.Replace(" ", "_");
-                String outputfile = String.Format("{0}_{1}.txt", device, timetag.Replace("-", ""));
-
-                foreach (string cmd in cmds)
+                using (var client = new SshClient(hI.host, hI.username, hI.password))
                 {
-                    switch (cmd)
+                    Console.WriteLine("From fSSH {0}: Establishing a connection", device);
+                    client.Connect();
+                    Console.WriteLine(client.ConnectionInfo.ServerVersion);
+                    if (client.IsConnected)
                     {
-                        // The enable password is taken to be the same as the login password.
-                        case "enable":
+                        // The terminal is 80x24 characters with a 1024-byte buffer. Expect reads from this
+                        // stream until its pattern matches.
+                        ShellStream stream = client.CreateShellStream("xterm", 80, 24, 800, 600, 1024);
+
+                        string lastResult = "";
+                        String AllResult = "";
+
+                        // These devices ask for credentials again inside the shell after SSH
+                        // authentication. The order is a user name prompt, then a password prompt, then
+                        // the '#' prompt.
+                        lastResult = stream.Expect(new Regex(@"Name:|name:"));
+                        Console.WriteLine("From fSSH {0}: {1}", device, lastResult);
+                        stream.WriteLine(username);
+                        lastResult = stream.Expect(new Regex(@"word:"));
+                        Console.WriteLine("From fSSH {0}: {1}", device, lastResult);
+                        stream.WriteLine(password);
+                        lastResult = stream.Expect(new Regex(@"#"));
+                        Console.WriteLine("From fSSH {0}: {1}", device, lastResult);
+
+                        lastResult = "";
+
+                        // The timestamp depends on the current culture; ':', '/' and '-' are dropped so the
+                        // name holds no folder. "12/29/2021 2:30:32 PM" becomes "12292021_23032_PM", which
+                        // gives a file name like "sw1_12292021_23032_PM.txt".
+                        String timetag = DateTime.Now.ToString().Replace(":", "").Replace("/", ""); //12/29/2021 2:30:32 PM
+                        timetag = timetag.Replace(" ", "_");
+                        String outputfile = String.Format("{0}_{1}.txt", device, timetag.Replace("-", ""));
+
+                        foreach (string cmd in cmds)
+                        {
+                            switch (cmd)
                             {
-                                lastResult = "";
-
-                                stream.WriteLine(cmd);
-                                lastResult = stream.Expect(new Regex(@"word:"));
-                                Console.WriteLine("From fSSH {0}: {1}", device, cmd);
-                                stream.WriteLine(password);
-
-                                break;
-                            }
-                        default:
-                            {
-                                if (Regex.IsMatch(cmd, @"tftp"))
-                                {
-
-                                    lastResult = "";
-
-                                    String command = string.Format("{0}{1}/{2}", cmd, tftpIP, outputfile);
-
-                                    Console.WriteLine("From fSSH {0}: {1}", device, command);
-                                    stream.WriteLine(command);
-                                    // Extract the command output from the stream.
-                                    while (!Regex.IsMatch(lastResult, "#"))
+                                // The enable password is taken to be the same as the login password.
+                                case "enable":
                                     {
-                                        // Paging prompts are answered with a space until the '#'
-                                        // prompt shows the command has finished.
-                                        lastResult = stream.Expect(new Regex(@"More|<return>|#"));
-                                        stream.WriteLine(" ");
+                                        lastResult = "";
 
-                                        string[] lines = lastResult.Split('\n');
+                                        stream.WriteLine(cmd);
+                                        lastResult = stream.Expect(new Regex(@"word:"));
+                                        Console.WriteLine("From fSSH {0}: {1}", device, cmd);
+                                        stream.WriteLine(password);
 
-                                        string saveLine = "";
-
-                                        // The last line of each chunk is skipped; it is the paging
-                                        // or prompt line, not output.
-                                        for (int i = 0; i < lines.Length - 1; i++)
+                                        break;
+                                    }
+                                default:
+                                    {
+                                        if (Regex.IsMatch(cmd, @"tftp"))
                                         {
-                                            saveLine += lines[i];
+
+                                            lastResult = "";
+
+                                            String command = string.Format("{0}{1}/{2}", cmd, tftpIP, outputfile);
+
+                                            Console.WriteLine("From fSSH {0}: {1}", device, command);
+                                            stream.WriteLine(command);
+                                            // Extract the command output from the stream.
+                                            while (!Regex.IsMatch(lastResult, "#"))
+                                            {
+                                                // Paging prompts are answered with a space until the '#'
+                                                // prompt shows the command has finished.
+                                                lastResult = stream.Expect(new Regex(@"More|<return>|#"));
+                                                stream.WriteLine(" ");
+
+                                                string[] lines = lastResult.Split('\n');
+
+                                                string saveLine = "";
+
+                                                // The last line of each chunk is skipped; it is the paging
+                                                // or prompt line, not output.
+                                                for (int i = 0; i < lines.Length - 1; i++)
+                                                {
+                                                    saveLine += lines[i];
+                                                }
+
+                                                Console.WriteLine(saveLine);
+
+                                                AllResult += saveLine;
+                                            }
                                         }
 
-                                        Console.WriteLine(saveLine);
+                                        else
+                                        {
+                                            stream.WriteLine(cmd);
+                                            lastResult = stream.Expect(new Regex(@"#"));
+                                            Console.WriteLine("From fSSH_Test {0}: {1}", device, lastResult);
+                                        }
 
-                                        AllResult += saveLine;
+                                        break;
                                     }
-                                }
 
-                                else
-                                {
-                                    stream.WriteLine(cmd);
-                                    lastResult = stream.Expect(new Regex(@"#"));
-                                    Console.WriteLine("From fSSH_Test {0}: {1}", device, lastResult);
-                                }
-
-                                break;
                             }
-
+                        }
                     }
+                    client.Disconnect();
+                    Console.WriteLine("From SSH_Test: Disconnected");
                 }
             }
-            client.Disconnect();
-            Console.WriteLine("From SSH_Test: Disconnected");
+            catch (Exception ex)
+            {
+                // A host that cannot be reached or a refused login ends this task alone.
+                Console.WriteLine("From fSSH {0}: {1}", device, ex.Message);
+            }
         }
 
         /// <summary>
@@ -607,99 +616,108 @@ namespace SSH_Test
 
             string[] cmds = hI.Commands;
 
-            var client = new SshClient(hI.host, hI.username, hI.password);
-
-            Console.WriteLine("From fSSH_Catalyst {0}: Establishing a connection", device);
-            client.Connect();
-            Console.WriteLine("From fSSH_Catalyst {0}: {1}", device, client.ConnectionInfo.ServerVersion);
-            if (client.IsConnected)
+            try
             {
-                ShellStream stream = client.CreateShellStream("xterm", 80, 24, 800, 600, 1024);
-
-                string lastResult = "";
-                String AllResult = "";
-                String device_type = "";
-
-                // The last line of the first text up to '#' is kept as the prompt signature, so a
-                // login banner before it is left out, and later commands wait for it.
-                lastResult = stream.Expect(new Regex(@"#"));
-                Console.WriteLine("From fSSH_Catalyst {0}: {1}", device, lastResult);
-
-                device_type = lastResult.Substring(lastResult.LastIndexOf('\n') + 1);
-
-                stream.WriteLine("");
-
-                stream.Flush();
-
-                // The captured prompt is matched as plain text, so characters such as '.' or '('
-                // in it do not act as regex syntax.
-                lastResult = stream.Expect(new Regex(Regex.Escape(device_type)));
-                Console.WriteLine("From fSSH_Catalyst {0}: {1}", device, lastResult);
-
-                String timetag = DateTime.Now.ToString().Replace(":", "").Replace("/", ""); //12/29/2021 2:30:32 PM
-                timetag = timetag.Replace(" ", "_");
-                String outputfile = String.Format("{0}_{1}.txt", device, timetag.Replace("-", ""));
-
-                foreach (string cmd in cmds)
+                using (var client = new SshClient(hI.host, hI.username, hI.password))
                 {
-                    switch (cmd)
+                    Console.WriteLine("From fSSH_Catalyst {0}: Establishing a connection", device);
+                    client.Connect();
+                    Console.WriteLine("From fSSH_Catalyst {0}: {1}", device, client.ConnectionInfo.ServerVersion);
+                    if (client.IsConnected)
                     {
-                        case "enable":
+                        ShellStream stream = client.CreateShellStream("xterm", 80, 24, 800, 600, 1024);
+
+                        string lastResult = "";
+                        String AllResult = "";
+                        String device_type = "";
+
+                        // The last line of the first text up to '#' is kept as the prompt signature, so a
+                        // login banner before it is left out, and later commands wait for it.
+                        lastResult = stream.Expect(new Regex(@"#"));
+                        Console.WriteLine("From fSSH_Catalyst {0}: {1}", device, lastResult);
+
+                        device_type = lastResult.Substring(lastResult.LastIndexOf('\n') + 1);
+
+                        stream.WriteLine("");
+
+                        stream.Flush();
+
+                        // The captured prompt is matched as plain text, so characters such as '.' or '('
+                        // in it do not act as regex syntax.
+                        lastResult = stream.Expect(new Regex(Regex.Escape(device_type)));
+                        Console.WriteLine("From fSSH_Catalyst {0}: {1}", device, lastResult);
+
+                        String timetag = DateTime.Now.ToString().Replace(":", "").Replace("/", ""); //12/29/2021 2:30:32 PM
+                        timetag = timetag.Replace(" ", "_");
+                        String outputfile = String.Format("{0}_{1}.txt", device, timetag.Replace("-", ""));
+
+                        foreach (string cmd in cmds)
+                        {
+                            switch (cmd)
                             {
-                                lastResult = "";
-
-                                stream.WriteLine(cmd);
-                                lastResult = stream.Expect(new Regex(@"word:"));
-                                Console.WriteLine("From fSSH_Catalyst {0}: {1}", device, cmd);
-                                stream.WriteLine(password);
-
-                                break;
-                            }
-                        default:
-                            {
-                                if (Regex.IsMatch(cmd, @"tftp"))
-                                {
-                                    lastResult = "";
-
-                                    String command = string.Format("{0}{1}/{2}", cmd, tftpIP, outputfile);
-                                    Console.WriteLine("From fSSH_Catalyst {0}: {1}", device, command);
-
-                                    lastResult = "";
-                                    stream.WriteLine(command);
-                                    stream.Flush();
-                                    // The copy command asks confirmation questions ending in '?'.
-                                    // Each one is answered with Enter to accept its default, until
-                                    // the '#' prompt returns.
-                                    lastResult = stream.Expect(new Regex(@"\?"));
-                                    Console.WriteLine("From fSSH{0}: {1}", device, lastResult);
-
-                                    while (lastResult.Contains("?"))
+                                case "enable":
                                     {
                                         lastResult = "";
-                                        stream.WriteLine("");
-                                        stream.Flush();
-                                        lastResult = stream.Expect(new Regex(@"\?|#"));
 
-                                        Console.WriteLine("From fSSH_Catalyst  {0}: {1}", device, lastResult);
+                                        stream.WriteLine(cmd);
+                                        lastResult = stream.Expect(new Regex(@"word:"));
+                                        Console.WriteLine("From fSSH_Catalyst {0}: {1}", device, cmd);
+                                        stream.WriteLine(password);
 
+                                        break;
                                     }
-                                }
-                                else
-                                {
-                                    stream.WriteLine(cmd);
-                                    // Waits for the prompt text captured at login.
-                                    lastResult = stream.Expect(device_type);
-                                    Console.WriteLine("From fSSH_Test {0}: {1}", device, lastResult);
-                                }
-                                break;
+                                default:
+                                    {
+                                        if (Regex.IsMatch(cmd, @"tftp"))
+                                        {
+                                            lastResult = "";
+
+                                            String command = string.Format("{0}{1}/{2}", cmd, tftpIP, outputfile);
+                                            Console.WriteLine("From fSSH_Catalyst {0}: {1}", device, command);
+
+                                            lastResult = "";
+                                            stream.WriteLine(command);
+                                            stream.Flush();
+                                            // The copy command asks confirmation questions ending in '?'.
+                                            // Each one is answered with Enter to accept its default, until
+                                            // the '#' prompt returns.
+                                            lastResult = stream.Expect(new Regex(@"\?"));
+                                            Console.WriteLine("From fSSH{0}: {1}", device, lastResult);
+
+                                            while (lastResult.Contains("?"))
+                                            {
+                                                lastResult = "";
+                                                stream.WriteLine("");
+                                                stream.Flush();
+                                                lastResult = stream.Expect(new Regex(@"\?|#"));
+
+                                                Console.WriteLine("From fSSH_Catalyst  {0}: {1}", device, lastResult);
+
+                                            }
+                                        }
+                                        else
+                                        {
+                                            stream.WriteLine(cmd);
+                                            // Waits for the prompt text captured at login.
+                                            lastResult = stream.Expect(device_type);
+                                            Console.WriteLine("From fSSH_Test {0}: {1}", device, lastResult);
+                                        }
+                                        break;
+                                    }
+
                             }
 
+                        }
                     }
-
+                    client.Disconnect();
+                    Console.WriteLine("From SSH_Test: Disconnected");
                 }
             }
-            client.Disconnect();
-            Console.WriteLine("From SSH_Test: Disconnected");
+            catch (Exception ex)
+            {
+                // A host that cannot be reached or a refused login ends this task alone.
+                Console.WriteLine("From fSSH_Catalyst {0}: {1}", device, ex.Message);
+            }
         }
 
         private void buttonConf_Click(object sender, EventArgs e)

@@ -239,6 +239,12 @@ namespace SSH_Test.Tests
             Assert.Contains("From fSSH sw1: User Name:", log);
             Assert.Contains("switch#", log);
             Assert.Contains("Transfer of running-config to 127.0.0.1:" + file + " completed.", log);
+
+            // A refused login ends that task alone.
+            AddTask("sw2", "switch", "Switch backup");
+            form.Tasks[1].sPassword = "wrong";
+            Click(5, 1);
+            WaitFor("From fSSH sw2: Permission denied");
         }
 
         [Fact]
