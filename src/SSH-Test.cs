@@ -427,6 +427,12 @@ namespace SSH_Test
 
         private void buttonLoad_Click(object sender, EventArgs e)
         {
+            // Before the first Save there is nothing to load, and the current list stays.
+            if (!File.Exists("tasklist.dat") || !File.Exists("ftpInfo.dat"))
+            {
+                Console.WriteLine("No saved task list to load");
+                return;
+            }
             using(Stream stream = File.Open("tasklist.dat", FileMode.Open))
             {
                 var binaryFormatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();

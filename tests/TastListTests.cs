@@ -193,6 +193,9 @@ namespace SSH_Test.Tests
             AddTask("sw1", "switch", "Switch backup");
             AddTask("rac", "root", "iDRAC info");
             form.conInfo.sIDracIP = "127.0.0.1";
+            // Before the first Save, Load leaves the list as it is.
+            Call("buttonLoad_Click", EventArgs.Empty);
+            Assert.Equal(2, form.Tasks.Count);
             Call("buttonSave_Click", EventArgs.Empty);
 
             using (var loaded = new TastList())
@@ -215,6 +218,7 @@ namespace SSH_Test.Tests
             {
                 new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(stream, new System.Collections.ArrayList { "x" });
             }
+            File.WriteAllText("ftpInfo.dat", "");
             Assert.Throws<SerializationException>(() => Call("buttonLoad_Click", EventArgs.Empty));
         }
 
