@@ -898,18 +898,21 @@ namespace SSH_Test
             // 
             this.TaskNum.HeaderText = "Task #";
             this.TaskNum.Name = "TaskNum";
+            this.TaskNum.SortMode = System.Windows.Forms.DataGridViewColumnSortMode.NotSortable;
             // 
             // TaskDescription
             // 
             this.TaskDescription.HeaderText = "Description";
             this.TaskDescription.MinimumWidth = 50;
             this.TaskDescription.Name = "TaskDescription";
+            this.TaskDescription.SortMode = System.Windows.Forms.DataGridViewColumnSortMode.NotSortable;
             this.TaskDescription.Width = 200;
             // 
             // TaskDevice
             // 
             this.TaskDevice.HeaderText = "Device";
             this.TaskDevice.Name = "TaskDevice";
+            this.TaskDevice.SortMode = System.Windows.Forms.DataGridViewColumnSortMode.NotSortable;
             // 
             // TaskIp
             // 
@@ -923,6 +926,7 @@ namespace SSH_Test
             // 
             this.Port.HeaderText = "Port";
             this.Port.Name = "Port";
+            this.Port.SortMode = System.Windows.Forms.DataGridViewColumnSortMode.NotSortable;
             this.Port.ToolTipText = "Port SSH=22";
             this.Port.Width = 50;
             // 
@@ -947,7 +951,7 @@ namespace SSH_Test
             this.Profile.HeaderText = "Profile";
             this.Profile.Name = "Profile";
             this.Profile.Resizable = System.Windows.Forms.DataGridViewTriState.True;
-            this.Profile.SortMode = System.Windows.Forms.DataGridViewColumnSortMode.Automatic;
+            this.Profile.SortMode = System.Windows.Forms.DataGridViewColumnSortMode.NotSortable;
             this.Profile.Width = 300;
             // 
             // TastList

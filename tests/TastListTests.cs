@@ -135,20 +135,34 @@ namespace SSH_Test.Tests
         {
             form.Show();
             DataGridView grid = Grid;
-            foreach (var cell in new[] { (0, "1"), (1, "core switch"), (2, "sw1"), (3, "127.0.0.1"), (4, "22"), (7, "Catalyst backup") })
+            string[][] rows = { new[] { "1", "core switch", "sw1", "127.0.0.1", "22", "", "", "Switch backup" },
+                                new[] { "2", "access switch", "sw2", "127.0.0.2", "23", "", "", "Catalyst backup" } };
+            foreach (int row in new[] { 0, 1 })
             {
-                grid.CurrentCell = grid[cell.Item1, 0];
-                grid.BeginEdit(true);
-                if (grid.EditingControl is ComboBox combo)
-                    combo.SelectedIndex = combo.FindStringExact(cell.Item2);
-                else
-                    grid.EditingControl.Text = cell.Item2;
-                grid.EndEdit();
+                foreach (int column in new[] { 0, 1, 2, 3, 4, 7 })
+                {
+                    grid.CurrentCell = grid[column, row];
+                    grid.BeginEdit(true);
+                    if (grid.EditingControl is ComboBox combo)
+                        combo.SelectedIndex = combo.FindStringExact(rows[row][column]);
+                    else
+                        grid.EditingControl.Text = rows[row][column];
+                    grid.EndEdit();
+                }
             }
-            TastList.cTask task = Assert.Single(form.Tasks);
-            Assert.Equal(new[] { "core switch", "sw1", "127.0.0.1", "22", "Catalyst backup" },
+            Assert.Equal(2, form.Tasks.Count);
+            TastList.cTask task = form.Tasks[1];
+            Assert.Equal(new[] { "access switch", "sw2", "127.0.0.2", "23", "Catalyst backup" },
                 new[] { task.sTaskDescription, task.sTaskDevice, task.sTaskIP, task.uTaskPort, task.sProfile });
-            Assert.Equal("Catalyst backup", grid[7, 0].FormattedValue);
+            Assert.Equal("Catalyst backup", grid[7, 1].FormattedValue);
+
+            // A click on a column header leaves each row on its task.
+            foreach (int column in new[] { 7, 1 })
+            {
+                typeof(DataGridView).GetMethod("OnColumnHeaderMouseClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(grid,
+                    new object[] { new DataGridViewCellMouseEventArgs(column, -1, 5, 5, new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0)) });
+                Assert.Equal(new[] { "sw1", "sw2" }, new[] { grid[2, 0].Value, grid[2, 1].Value });
+            }
         }
 
         [Fact]
