@@ -162,7 +162,7 @@ namespace SSH_Test
             try
             {
                 // Tasks is indexed by grid row, and CellEndEdit keeps the two aligned. Clicking a
-                // row that has no cTask yet throws here, the outer catch takes the exception, and
+                // row that has no cTask yet throws here, the outer catch prints the error, and
                 // nothing runs.
                 cTask currentTask = Tasks[e.RowIndex];
 
@@ -180,7 +180,7 @@ namespace SSH_Test
                         {
                             // The profile is matched by name against the list loaded from
                             // profile.json. If no profile has that name, p is null and the next
-                            // use of it throws.
+                            // use of it throws; the outer catch prints the error.
                             Profile p = Profiles.Find(x => x.ProfileName == currentTask.sProfile.ToString());
 
                             // A new cHostInfo is built for every click, so each worker thread gets
@@ -211,9 +211,9 @@ namespace SSH_Test
                                         thrd = new Thread(new ParameterizedThreadStart(fSSH));
 
                                         hI.TftpIP = conInfo.sTftpIP;
-                                        hI.SftpIP = conInfo.sTftpIP;
-                                        hI.SftpPassword = conInfo.sTftpPassword;
-                                        hI.SftpUsername = conInfo.sTftpUsername;
+                                        hI.SftpIP = conInfo.sSftpIP;
+                                        hI.SftpPassword = conInfo.sSftpPassword;
+                                        hI.SftpUsername = conInfo.sSftpUsername;
 
                                         thrd.Start(hI);
                                         break;
@@ -224,9 +224,9 @@ namespace SSH_Test
                                         thrd = new Thread(new ParameterizedThreadStart(fSSH_Catalyst));
 
                                         hI.TftpIP = conInfo.sTftpIP;
-                                        hI.SftpIP = conInfo.sTftpIP;
-                                        hI.SftpPassword = conInfo.sTftpPassword;
-                                        hI.SftpUsername = conInfo.sTftpUsername;
+                                        hI.SftpIP = conInfo.sSftpIP;
+                                        hI.SftpPassword = conInfo.sSftpPassword;
+                                        hI.SftpUsername = conInfo.sSftpUsername;
 
                                         thrd.Start(hI);
                                         break;
@@ -281,6 +281,7 @@ namespace SSH_Test
                                             {
                                                 Console.WriteLine("Error: " + ex.Message + ". The user likely declined the UAC prompt.");
                                             }
+                                            process.Dispose();
 
                                         }
 
@@ -315,9 +316,9 @@ namespace SSH_Test
                         }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-            
+                Console.WriteLine("Error: " + ex.Message);
             }
         }
 
