@@ -47,14 +47,13 @@ namespace SSH_Test
             {
                 Console.WriteLine("Profile: {0}", p.ProfileName);
             }
-            // Column 7 is the Profile combo. Each choice shows and stores the profile's name, and
-            // that name is what cTask.sProfile holds. The form gets its BindingContext before the
-            // column is bound: Mono would create it during the first combo edit and end that edit.
+            // The Profile combo column shows and stores each profile's name, and that name is what
+            // cTask.sProfile holds. The form gets its BindingContext before the column is bound:
+            // Mono would create it during the first combo edit and end that edit.
             BindingContext = new BindingContext();
-            DataGridViewComboBoxColumn column = (DataGridViewComboBoxColumn)dataGridViewTask.Columns[7];
-            column.DataSource = Profiles;
-            column.DisplayMember = "profileName";
-            column.ValueMember = "profileName";
+            Profile.DataSource = Profiles;
+            Profile.DisplayMember = "ProfileName";
+            Profile.ValueMember = "ProfileName";
             dataGridViewTask.Refresh();
         }
 
