@@ -101,12 +101,12 @@ namespace SSH_Test
 
             public string sProfile { get; set; }
 
-            public cTask(int iTaskNum, string uTaskDescription, string uTaskDevice, string uTaskIP, string uTaskPort, string sUsername, string sPassword, string sProfile)
+            public cTask(int iTaskNum, string sTaskDescription, string sTaskDevice, string sTaskIP, string uTaskPort, string sUsername, string sPassword, string sProfile)
             {
                 this.iTaskNum = iTaskNum;
-                this.sTaskDescription = uTaskDescription;
-                this.sTaskDevice = uTaskDevice;
-                this.sTaskIP = uTaskIP;
+                this.sTaskDescription = sTaskDescription;
+                this.sTaskDevice = sTaskDevice;
+                this.sTaskIP = sTaskIP;
                 this.uTaskPort = uTaskPort;
                 this.sUsername = sUsername;
                 this.sPassword = sPassword;
@@ -128,14 +128,14 @@ namespace SSH_Test
             public string sIDracUsername { get; set; }
             public string sIDracPassword { get; set; }
 
-            public cConInfo(string TftpIP, string TftpUsername, string TftpPassword, string SftpIP, string SftpUsername, string SftPassword, string IdracIP, string IdracUsername, string IdracPassword)
+            public cConInfo(string TftpIP, string TftpUsername, string TftpPassword, string SftpIP, string SftpUsername, string SftpPassword, string IdracIP, string IdracUsername, string IdracPassword)
             {
                 this.sTftpIP = TftpIP;
                 this.sTftpUsername = TftpUsername;
                 this.sTftpPassword = TftpPassword;
                 this.sSftpIP = SftpIP;
                 this.sSftpUsername = SftpUsername;
-                this.sSftpPassword = SftPassword;
+                this.sSftpPassword = SftpPassword;
                 this.sIDracIP = IdracIP;
                 this.sIDracUsername = IdracUsername;
                 this.sIDracPassword = IdracPassword;
