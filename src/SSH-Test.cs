@@ -203,11 +203,10 @@ namespace SSH_Test
                             {
                                 case "SSH":
                                     {
-                                        Thread thrd;
                                         // The SSH session runs on its own thread so the form stays
                                         // responsive while the device answers. Its output goes
                                         // only to the console.
-                                        thrd = new Thread(new ParameterizedThreadStart(fSSH));
+                                        Thread thrd = new Thread(new ParameterizedThreadStart(fSSH));
 
                                         hI.TftpIP = conInfo.sTftpIP;
                                         hI.SftpIP = conInfo.sSftpIP;
@@ -219,8 +218,7 @@ namespace SSH_Test
                                     }
                                 case "SSH_Catalyst":
                                     {
-                                        Thread thrd;
-                                        thrd = new Thread(new ParameterizedThreadStart(fSSH_Catalyst));
+                                        Thread thrd = new Thread(new ParameterizedThreadStart(fSSH_Catalyst));
 
                                         hI.TftpIP = conInfo.sTftpIP;
                                         hI.SftpIP = conInfo.sSftpIP;
@@ -232,21 +230,15 @@ namespace SSH_Test
                                     }
                                 case "RAC9":
                                     {
-                                        string idrac_config;
-
-                                        idrac_config = "";
-
                                         // The connection prefix is built once for each click and
                                         // reused for every command in the profile. The address,
                                         // user and password are quoted so that spaces or quotes in
                                         // them do not split or shift the argument list.
-                                        idrac_config = " --nocertwarn" + " -r " + QuoteArgument(conInfo.sIDracIP) + " -u " + QuoteArgument(conInfo.sIDracUsername) + " -p " + QuoteArgument(conInfo.sIDracPassword) + " ";
+                                        string idrac_config = " --nocertwarn" + " -r " + QuoteArgument(conInfo.sIDracIP) + " -u " + QuoteArgument(conInfo.sIDracUsername) + " -p " + QuoteArgument(conInfo.sIDracPassword) + " ";
 
 
-                                        foreach (string c in p.ProfileCommands)
+                                        foreach (string cmd in p.ProfileCommands)
                                         {
-                                            string cmd = c;
-
                                             System.Diagnostics.Process process = new System.Diagnostics.Process();
                                             process.StartInfo.FileName = "racadm.exe";
                                             process.StartInfo.UseShellExecute = false;
@@ -256,9 +248,6 @@ namespace SSH_Test
 
                                             try
                                             {
-
-                                                string timeTag = DateTime.Now.ToString().Replace(":", "").Replace(" ", "") + ".txt";
-
                                                 // Each profile command runs in its own racadm
                                                 // process with the same connection prefix. The
                                                 // commands run one after another on the UI thread,
@@ -358,7 +347,7 @@ namespace SSH_Test
                         {
                             // The task number is taken from the row position, not from what was
                             // typed: row 0 becomes task 1.
-                            Tasks[e.RowIndex].iTaskNum = (int)e.RowIndex + 1;
+                            Tasks[e.RowIndex].iTaskNum = e.RowIndex + 1;
                             break;
                         }
                     case 1:     // task description
@@ -399,7 +388,6 @@ namespace SSH_Test
 
         private void buttonSave_Click(object sender, EventArgs e)
         {
-            bool bFileSaved = false;
             // With no tasks nothing is written, so any earlier tasklist.dat and ftpInfo.dat stay
             // as they were.
             if(Tasks.Count >= 1)
@@ -412,8 +400,6 @@ namespace SSH_Test
 
                     var binaryFormatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
                     binaryFormatter.Serialize(stream, Tasks);
-
-                    bFileSaved = true;
                 }
 
                 using (Stream stream = File.Open("ftpInfo.dat", FileMode.Create))
@@ -458,7 +444,7 @@ namespace SSH_Test
                 // Cloning it copies the column layout without any data.
                 DataGridViewRow newRow = (DataGridViewRow)dataGridViewTask.Rows[0].Clone();
 
-                newRow.Cells[0].Value = (int)task.iTaskNum;
+                newRow.Cells[0].Value = task.iTaskNum;
                 newRow.Cells[1].Value = task.sTaskDescription;
                 newRow.Cells[2].Value = task.sTaskDevice;
                 newRow.Cells[3].Value = task.sTaskIP;
