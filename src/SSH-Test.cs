@@ -469,15 +469,12 @@ namespace SSH_Test
             string password = hI.password;
 
             string tftpIP = hI.TftpIP;
-            string sftpIP = hI.SftpIP;
-            string sftpUsername = hI.SftpUsername;
-            string sftpPassword = hI.SftpPassword;
 
             string[] cmds = hI.Commands;
 
             try
             {
-                using (var client = new SshClient(hI.host, hI.username, hI.password))
+                using (var client = new SshClient(host, username, password))
                 {
                     Console.WriteLine("From fSSH {0}: Establishing a connection", device);
                     client.Connect();
@@ -489,7 +486,6 @@ namespace SSH_Test
                         ShellStream stream = client.CreateShellStream("xterm", 80, 24, 800, 600, 1024);
 
                         string lastResult = "";
-                        String AllResult = "";
 
                         // These devices ask for credentials again inside the shell after SSH
                         // authentication. The order is a user name prompt, then a password prompt, then
@@ -502,8 +498,6 @@ namespace SSH_Test
                         stream.WriteLine(password);
                         lastResult = stream.Expect(new Regex(@"#"));
                         Console.WriteLine("From fSSH {0}: {1}", device, lastResult);
-
-                        lastResult = "";
 
                         // The timestamp depends on the current culture; ':', '/' and '-' are dropped so the
                         // name holds no folder. "12/29/2021 2:30:32 PM" becomes "12292021_23032_PM", which
@@ -519,8 +513,6 @@ namespace SSH_Test
                                 // The enable password is taken to be the same as the login password.
                                 case "enable":
                                     {
-                                        lastResult = "";
-
                                         stream.WriteLine(cmd);
                                         lastResult = stream.Expect(new Regex(@"word:"));
                                         Console.WriteLine("From fSSH {0}: {1}", device, cmd);
@@ -559,8 +551,6 @@ namespace SSH_Test
                                                 }
 
                                                 Console.WriteLine(saveLine);
-
-                                                AllResult += saveLine;
                                             }
                                         }
 
@@ -602,15 +592,12 @@ namespace SSH_Test
             string password = hI.password;
 
             string tftpIP = hI.TftpIP;
-            string sftpIP = hI.SftpIP;
-            string sftpUsername = hI.SftpUsername;
-            string sftpPassword = hI.SftpPassword;
 
             string[] cmds = hI.Commands;
 
             try
             {
-                using (var client = new SshClient(hI.host, hI.username, hI.password))
+                using (var client = new SshClient(host, username, password))
                 {
                     Console.WriteLine("From fSSH_Catalyst {0}: Establishing a connection", device);
                     client.Connect();
@@ -620,7 +607,6 @@ namespace SSH_Test
                         ShellStream stream = client.CreateShellStream("xterm", 80, 24, 800, 600, 1024);
 
                         string lastResult = "";
-                        String AllResult = "";
                         String device_type = "";
 
                         // The last line of the first text up to '#' is kept as the prompt signature, so a
@@ -649,8 +635,6 @@ namespace SSH_Test
                             {
                                 case "enable":
                                     {
-                                        lastResult = "";
-
                                         stream.WriteLine(cmd);
                                         lastResult = stream.Expect(new Regex(@"word:"));
                                         Console.WriteLine("From fSSH_Catalyst {0}: {1}", device, cmd);
@@ -662,12 +646,9 @@ namespace SSH_Test
                                     {
                                         if (Regex.IsMatch(cmd, @"tftp"))
                                         {
-                                            lastResult = "";
-
                                             String command = string.Format("{0}{1}/{2}", cmd, tftpIP, outputfile);
                                             Console.WriteLine("From fSSH_Catalyst {0}: {1}", device, command);
 
-                                            lastResult = "";
                                             stream.WriteLine(command);
                                             stream.Flush();
                                             // The copy command asks confirmation questions ending in '?'.
@@ -678,7 +659,6 @@ namespace SSH_Test
 
                                             while (lastResult.Contains("?"))
                                             {
-                                                lastResult = "";
                                                 stream.WriteLine("");
                                                 stream.Flush();
                                                 lastResult = stream.Expect(new Regex(@"\?|#"));
