@@ -607,14 +607,14 @@ namespace SSH_Test
                         ShellStream stream = client.CreateShellStream("xterm", 80, 24, 800, 600, 1024);
 
                         string lastResult = "";
-                        String device_type = "";
+                        String prompt = "";
 
                         // The last line of the first text up to '#' is kept as the prompt signature, so a
                         // login banner before it is left out, and later commands wait for it.
                         lastResult = stream.Expect(new Regex(@"#"));
                         Console.WriteLine("From fSSH_Catalyst {0}: {1}", device, lastResult);
 
-                        device_type = lastResult.Substring(lastResult.LastIndexOf('\n') + 1);
+                        prompt = lastResult.Substring(lastResult.LastIndexOf('\n') + 1);
 
                         stream.WriteLine("");
 
@@ -622,7 +622,7 @@ namespace SSH_Test
 
                         // The captured prompt is matched as plain text, so characters such as '.' or '('
                         // in it do not act as regex syntax.
-                        lastResult = stream.Expect(new Regex(Regex.Escape(device_type)));
+                        lastResult = stream.Expect(new Regex(Regex.Escape(prompt)));
                         Console.WriteLine("From fSSH_Catalyst {0}: {1}", device, lastResult);
 
                         String timetag = DateTime.Now.ToString().Replace(":", "").Replace("/", ""); //12/29/2021 2:30:32 PM
@@ -671,7 +671,7 @@ namespace SSH_Test
                                         {
                                             stream.WriteLine(cmd);
                                             // Waits for the prompt text captured at login.
-                                            lastResult = stream.Expect(device_type);
+                                            lastResult = stream.Expect(prompt);
                                             Console.WriteLine("From fSSH_Test {0}: {1}", device, lastResult);
                                         }
                                         break;
